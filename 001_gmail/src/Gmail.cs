@@ -7,13 +7,7 @@ using LumiSoft.Net.MIME;
 using LumiSoft.Net.SMTP;
 using LumiSoft.Net.SMTP.Client;
 using LumiSoft.Net.Mail;
-using LumiSoft.Net.AUTH;
-using LumiSoft.Net.IMAP;
-using LumiSoft.Net.IMAP.Client;
-using LumiSoft.Net.TCP;
-using LumiSoft.Net.SIP;
-using LumiSoft.Net.SIP.Message;
-using LumiSoft.Net.SIP.Stack;
+using MIME = LumiSoft.Net.MIME;
 
 using System.Net.Mail;
 using System.IO;
@@ -198,9 +192,8 @@ namespace gmail
             string ssl = "";
             string attachment = "";
 
-            // The key is spelled "atachment"; an argument named "attachment" is not picked up.
             // Only one attachment can come from the arguments.
-            SetParam(dict, "atachment", ref attachment);
+            SetParam(dict, "attachment", ref attachment);
             if (attachment.Length > 0)
             {
                 m_attachments.Add(attachment);
