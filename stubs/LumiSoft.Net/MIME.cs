@@ -38,7 +38,7 @@ namespace LumiSoft.Net.MIME
     }
 
     /// <summary>
-    /// Encodes header words in the given charset.
+    /// Encodes header words in the given charset; MimeKit picks Q or B for each word.
     /// </summary>
     public class MIME_Encoding_EncodedWord
     {
@@ -185,21 +185,11 @@ namespace LumiSoft.Net.MIME
         }
     }
 
-    public class MIME_Message
+    /// <summary>
+    /// Top-level MIME entity.
+    /// </summary>
+    public class MIME_Message : MIME_Entity
     {
-        private MIME_b m_body;
-
-        public MIME_b Body
-        {
-            get
-            {
-                return m_body;
-            }
-            set
-            {
-                m_body = value;
-            }
-        }
         /// <summary>
         /// Reads the file into a base64 attachment entity named after the file.
         /// </summary>
