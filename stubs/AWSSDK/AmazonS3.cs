@@ -2,7 +2,6 @@
 // handing on to AWSSDK.S3 v4. The endpoint comes from the setting AWS_ENDPOINT_URL_S3.
 extern alias S3v4;
 
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Amazon.S3.Model;
