@@ -18,7 +18,7 @@ namespace tests
 
         private static int Send(out string output, params string[] args)
         {
-            return Programs.Run("gmail", out output, args.Concat(new string[] { "smtp=127.0.0.1", "port=2525", "ssl=false", "to=you@example.com" }).ToArray());
+            return Programs.Run("gmail", out output, args.Concat(new string[] { "smtp=127.0.0.1", "port=2525", "ssl=false", "to=you@example.com, Him <him@example.com>" }).ToArray());
         }
 
         private static async Task<JsonElement> Received(string subject)
@@ -42,6 +42,7 @@ namespace tests
             Assert.Contains("Message was delivered OK", output);
             Assert.Equal(0, exitCode);
             JsonElement mail = await Received(subject);
+            Assert.Equal(new string[] { "you@example.com", "him@example.com" }, mail.GetProperty("envelope").GetProperty("to").EnumerateArray().Select(to => to.GetProperty("address").GetString()));
             Assert.Equal("Grüße, plain", mail.GetProperty("text").GetString());
             Assert.Equal("<p>Grüße, <b>html</b></p>", mail.GetProperty("html").GetString());
             JsonElement attachment = mail.GetProperty("attachments").EnumerateArray().Single();

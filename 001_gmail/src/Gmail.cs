@@ -450,9 +450,11 @@ namespace gmail
                             // The byte length is passed so the server can reject an oversized
                             // message before the data is sent.
                             smtpClient.MailFrom(m_from, msgStream.Length);
-                            // Only one recipient is sent; a list in "to" still gets a single RCPT
-                            // TO with the whole string.
-                            smtpClient.RcptTo(m_to);
+                            // Each address in "to" gets its own RCPT TO.
+                            foreach (Mail_t_Mailbox mailbox in msgNew.To.Mailboxes)
+                            {
+                                smtpClient.RcptTo(mailbox.Address);
+                            }
                             int progress = 0;
 
                             AsyncCallback callback = new AsyncCallback(SendCallback);

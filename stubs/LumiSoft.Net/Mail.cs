@@ -1,5 +1,6 @@
 // Stands in for LumiSoft.Net's mail message classes: only the members that gmail calls, handing on to MimeKit.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -27,11 +28,47 @@ namespace LumiSoft.Net.Mail
     }
 
     /// <summary>
+    /// One mailbox of an address list.
+    /// </summary>
+    public class Mail_t_Mailbox
+    {
+        private string m_address;
+
+        internal Mail_t_Mailbox(string address)
+        {
+            m_address = address;
+        }
+        public string Address
+        {
+            get
+            {
+                return m_address;
+            }
+        }
+    }
+
+    /// <summary>
     /// Address list, as in the To header.
     /// </summary>
     public class Mail_t_AddressList
     {
         internal InternetAddressList m_list;
+
+        /// <summary>
+        /// Every mailbox in the list, those inside groups too.
+        /// </summary>
+        public Mail_t_Mailbox[] Mailboxes
+        {
+            get
+            {
+                List<Mail_t_Mailbox> retVal = new List<Mail_t_Mailbox>();
+                foreach (MailboxAddress mailbox in m_list.Mailboxes)
+                {
+                    retVal.Add(new Mail_t_Mailbox(mailbox.Address));
+                }
+                return retVal.ToArray();
+            }
+        }
 
         /// <summary>
         /// Throws on an empty or malformed list.
