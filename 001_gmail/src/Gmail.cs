@@ -188,8 +188,8 @@ namespace gmail
             SetParam(dict, "user", ref m_user);
             SetParam(dict, "password", ref m_password);
 
-            string port = "";
-            string ssl = "";
+            string port = m_port.ToString();
+            string ssl = m_useSSL.ToString();
             string attachment = "";
 
             // Only one attachment can come from the arguments.
@@ -205,8 +205,8 @@ namespace gmail
             // when "ssl" was given.
             try
             {
-                // With no "port" argument, port stays "" and Int32.Parse throws; the message is
-                // printed and the defaults 465 and true are kept.
+                // With no "port" or "ssl" argument, its string holds the field's value, so the
+                // defaults 465 and true are kept.
                 m_port = Int32.Parse(port);
                 // Boolean.Parse accepts only "true" or "false" in any case; anything else keeps
                 // the previous value.
