@@ -432,12 +432,9 @@ namespace gmail
 
                             foreach (string file in m_attachments)
                             {
-
-                                string fn = file;
-
-                                if (File.Exists(fn))
+                                if (File.Exists(file))
                                 {
-                                    mail.Attachments.Add(fn);
+                                    mail.Attachments.Add(file);
                                 }
                             }
 
